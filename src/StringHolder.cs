@@ -1,0 +1,7 @@
+namespace App
+{
+	internal static class StringHolder
+	{
+		public static string Text = string.Empty;
+	}
+}
