@@ -65,9 +65,9 @@ namespace App
 					{
 						using (MemoryStream memoryStream = new MemoryStream(cipherBytes))
 						{
-							using (CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoTransform, (CryptoStreamMode)EmbeddedData.ReadInt32(5716)))
+							try
 							{
-								try
+								using (CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoTransform, (CryptoStreamMode)EmbeddedData.ReadInt32(5716)))
 								{
 									// Decrypted text is never longer than the ciphertext, so this
 									// buffer is large enough.
@@ -77,12 +77,12 @@ namespace App
 									cryptoStream.Close();
 									return Encoding.UTF8.GetString(plainBytes, EmbeddedData.ReadInt32(5724), count);
 								}
-								catch
-								{
-									// A wrong passphrase or altered data usually fails on padding
-									// and lands here.
-									return StringHolder.Text;
-								}
+							}
+							catch
+							{
+								// A wrong passphrase or altered data usually fails on padding
+								// and lands here.
+								return StringHolder.Text;
 							}
 						}
 					}
