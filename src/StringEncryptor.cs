@@ -73,6 +73,13 @@ namespace App
 									// buffer is large enough.
 									byte[] plainBytes = new byte[cipherBytes.Length];
 									int count = cryptoStream.Read(plainBytes, EmbeddedData.ReadInt32(5720), plainBytes.Length);
+									// A read may return fewer bytes than asked; read on until the end.
+									int read = count;
+									while (read > 0)
+									{
+										read = cryptoStream.Read(plainBytes, count, plainBytes.Length - count);
+										count += read;
+									}
 									memoryStream.Close();
 									cryptoStream.Close();
 									return Encoding.UTF8.GetString(plainBytes, EmbeddedData.ReadInt32(5724), count);
