@@ -35,10 +35,10 @@ namespace App
 								cryptoStream.FlushFinalBlock();
 								// Layout is salt, then IV, then ciphertext; Decrypt reads the
 								// parts back in this order.
-								byte[] inArray = salt.Concat(iv).ToArray<byte>().Concat(memoryStream.ToArray()).ToArray<byte>();
+								byte[] allBytes = salt.Concat(iv).ToArray<byte>().Concat(memoryStream.ToArray()).ToArray<byte>();
 								memoryStream.Close();
 								cryptoStream.Close();
-								return Convert.ToBase64String(inArray);
+								return Convert.ToBase64String(allBytes);
 							}
 						}
 					}
@@ -102,12 +102,12 @@ namespace App
 		/// </summary>
 		private static byte[] GenerateRandomBytes()
 		{
-			byte[] array = new byte[EmbeddedData.ReadInt32(5728)];
-			using (RNGCryptoServiceProvider rngcryptoServiceProvider = new RNGCryptoServiceProvider())
+			byte[] randomBytes = new byte[EmbeddedData.ReadInt32(5728)];
+			using (RNGCryptoServiceProvider rngCryptoServiceProvider = new RNGCryptoServiceProvider())
 			{
-				rngcryptoServiceProvider.GetBytes(array);
+				rngCryptoServiceProvider.GetBytes(randomBytes);
 			}
-			return array;
+			return randomBytes;
 		}
 	}
 }
