@@ -35,7 +35,7 @@ namespace App
 								cryptoStream.FlushFinalBlock();
 								// Layout is salt, then IV, then ciphertext; Decrypt reads the
 								// parts back in this order.
-								byte[] allBytes = salt.Concat(iv).ToArray<byte>().Concat(memoryStream.ToArray()).ToArray<byte>();
+								byte[] allBytes = salt.Concat(iv).Concat(memoryStream.ToArray()).ToArray<byte>();
 								memoryStream.Close();
 								cryptoStream.Close();
 								return Convert.ToBase64String(allBytes);
